@@ -1,0 +1,335 @@
+using BepInEx;
+using BepInEx.Configuration;
+using HarmonyLib;
+using System.Linq;
+using System.Reflection;
+using Jotunn.Configs;
+using Jotunn.Entities;
+using Jotunn.Extensions;
+using Jotunn.Managers;
+using Jotunn.Utils;
+using UnityEngine;
+using System;
+using System.Diagnostics;
+using System.Collections.Generic;
+using Debug = UnityEngine.Debug;
+using Logger = Jotunn.Logger;
+
+
+namespace CydaRel
+{
+    [BepInPlugin(PluginGUID, PluginName, PluginVersion)]
+    [NetworkCompatibility(CompatibilityLevel.EveryoneMustHaveMod, VersionStrictness.Minor)]
+    [BepInDependency("com.jotunn.jotunn", BepInDependency.DependencyFlags.HardDependency)]
+
+    internal class CydaRel : BaseUnityPlugin
+    {
+        public const string PluginGUID = "tweakdev.CydaRel";
+        public const string PluginName = "AG Tweaks";
+        public const string PluginVersion = "1.0.6";
+
+        public AssetBundle AGTAssets;
+        private static GameObject AGToken;
+
+        private static GameObject AG_Hammer;
+        private CustomStatusEffect HammerStam;
+
+
+
+        private CustomLocalization translate;
+
+        private void Awake()
+        {
+            Harmony harmony = new Harmony(PluginGUID);
+            harmony.PatchAll();
+            PrefabManager.OnVanillaPrefabsAvailable += UpdateTrees;
+            PrefabManager.OnVanillaPrefabsAvailable += Bronze; 
+            PrefabManager.OnVanillaPrefabsAvailable += MeatPlatter; 
+            PrefabManager.OnVanillaPrefabsAvailable += Birds;
+            PrefabManager.OnVanillaPrefabsAvailable += Greydwarfs;
+            PrefabManager.OnVanillaPrefabsAvailable += Mistlands; 
+            PrefabManager.OnVanillaPrefabsAvailable += PrizedHammer; 
+            PrefabManager.OnVanillaPrefabsAvailable += EditStonecutter;
+            PrefabManager.OnVanillaPrefabsAvailable += MistlandsSkipPrevention;
+            LoadBundle();
+            Localization();
+        }
+        private void LoadBundle()
+        {
+            try
+            {
+                AGTAssets = AssetUtils.LoadAssetBundleFromResources("cydarel", Assembly.GetExecutingAssembly());
+                AGToken = AGTAssets.LoadAsset<GameObject>("st_silver");
+
+                AG_Hammer = AGTAssets.LoadAsset<GameObject>("AG_Hammer");
+
+                ItemManager.Instance.AddItem(new CustomItem(AGToken, true));
+                ItemManager.Instance.AddItem(new CustomItem(AG_Hammer, true));
+
+
+                SE_Stats ag_hammer_stam = AGTAssets.LoadAsset<SE_Stats>("AG_Hammer_Stam");
+                HammerStam = new CustomStatusEffect(ag_hammer_stam, true);
+                ItemManager.Instance.AddStatusEffect(HammerStam);
+            }
+            catch (Exception e)
+            {
+                Logger.LogWarning($"Exception caught while loading bundle: {e}");
+            }
+        }
+
+        private void Localization()
+        {
+            translate = LocalizationManager.Instance.GetLocalization();
+            translate.AddTranslation("English", new Dictionary<string, string>()
+            {
+                {"item_ag_hammer", "AG Prized Hammer" },
+                {"item_ag_hammer_description", "You are awarded this hammer for build mastery!" },
+
+                {"se_ag_hammer_stam_name", "Hammer Time!" },
+                {"se_ag_hammer_stam_tooltip", "This hammer, when equipped, gives 200% stamina regen" },
+
+                { "st_silver", "AG Silver Token" },
+
+                { "st_silver_description", "A token awarded to players during events to unlock special items from Fjordhall Studio." }
+
+            });
+        }
+
+        private void UpdateTrees()
+        {
+            // Changes Birch1 / 2 and Oak1 trees  to include
+            // Higher drop rate when chopping (65%)
+            // Queen bee as an extra drop (weight 0.3)
+            TreeBase treeBode = PrefabManager.Cache.GetPrefab<TreeBase>("Birch1");
+			TreeBase treeBode2 = PrefabManager.Cache.GetPrefab<TreeBase>("Birch2");
+            TreeBase treeOak = PrefabManager.Cache.GetPrefab<TreeBase>("Oak1");
+
+            treeBode.m_dropWhenDestroyed.m_dropChance = (float)0.65;
+            treeBode2.m_dropWhenDestroyed.m_dropChance = (float)0.65;
+            treeOak.m_dropWhenDestroyed.m_dropChance = (float)0.65;
+
+            DropTable.DropData drop = treeBode.m_dropWhenDestroyed.m_drops[2];
+            drop.m_weight = 1.5f;
+            treeBode.m_dropWhenDestroyed.m_drops[2] = drop;
+
+            drop = treeBode2.m_dropWhenDestroyed.m_drops[2];
+            drop.m_weight = 1.5f;
+            treeBode2.m_dropWhenDestroyed.m_drops[2] = drop;
+
+            drop = treeOak.m_dropWhenDestroyed.m_drops[1];
+            drop.m_weight = 1.5f;
+            treeOak.m_dropWhenDestroyed.m_drops[1] = drop;
+
+            drop = treeBode.m_dropWhenDestroyed.m_drops[1];
+            drop.m_weight = 1.5f;
+            drop.m_stackMin = 2;
+            drop.m_stackMax = 4;
+            treeBode.m_dropWhenDestroyed.m_drops[1] = drop;
+            drop = treeBode2.m_dropWhenDestroyed.m_drops[1];
+            drop.m_weight = 1.5f;
+            drop.m_stackMin = 2;
+            drop.m_stackMax = 4;
+            treeBode2.m_dropWhenDestroyed.m_drops[1] = drop;
+            drop = treeOak.m_dropWhenDestroyed.m_drops[2];
+            drop.m_weight = 1.5f;
+            drop.m_stackMin = 2;
+            drop.m_stackMax = 4;
+            treeOak.m_dropWhenDestroyed.m_drops[2] = drop;
+
+            DropTable.DropData drop4 = treeOak.m_dropWhenDestroyed.m_drops[0];
+            drop4.m_weight = (float)0.50;
+            treeOak.m_dropWhenDestroyed.m_drops[0] = drop4;
+
+            DropTable.DropData drop2 = treeBode.m_dropWhenDestroyed.m_drops[2];
+            drop2.m_weight = (float)0.30;
+            drop2.m_stackMax = 1;
+            drop2.m_stackMin = 1;
+            drop2.m_item = PrefabManager.Cache.GetPrefab<GameObject>("QueenBee");
+            treeBode.m_dropWhenDestroyed.m_drops.Add(drop2);
+
+            drop2 = treeBode2.m_dropWhenDestroyed.m_drops[2];
+            drop2.m_weight = (float)0.30;
+            drop2.m_stackMax = 1;
+            drop2.m_stackMin = 1;
+            drop2.m_item = PrefabManager.Cache.GetPrefab<GameObject>("QueenBee");
+            treeBode2.m_dropWhenDestroyed.m_drops.Add(drop2);
+
+            drop2 = treeOak.m_dropWhenDestroyed.m_drops[2];
+            drop2.m_weight = (float)0.30;
+            drop2.m_stackMax = 1;
+            drop2.m_stackMin = 1;
+            drop2.m_item = PrefabManager.Cache.GetPrefab<GameObject>("QueenBee");
+            treeOak.m_dropWhenDestroyed.m_drops.Add(drop2);
+        }
+
+        private void Bronze()
+        {
+            // Altering Bronze recipe amounts
+
+            Recipe recipe1 = PrefabManager.Cache.GetPrefab<Recipe>("Recipe_Bronze5");
+            recipe1.m_amount = 4;
+            recipe1.m_resources[0].m_amount = 4;
+            recipe1.m_resources[1].m_amount = 2;
+
+            Recipe recipe2 = PrefabManager.Cache.GetPrefab<Recipe>("Recipe_Bronze");
+            recipe2.m_amount = 1;
+            recipe2.m_resources[0].m_amount = 1;
+            recipe2.m_resources[1].m_amount = 1;
+        }
+
+        private void MeatPlatter()
+        {
+            // Uses wolf meat as the third ingredient
+
+            Recipe recipe1 = PrefabManager.Cache.GetPrefab<Recipe>("Recipe_MeatPlatter");
+            recipe1.m_resources[2].m_resItem = PrefabManager.Cache.GetPrefab<ItemDrop>("WolfMeat");
+        }
+
+        private void NewEitr()
+        {
+            RecipeConfig ag_token = new RecipeConfig();
+            ag_token.CraftingStation = "piece_cauldron";
+            ag_token.Item = "st_silver";
+            ag_token.MinStationLevel = 5;
+            ag_token.AddRequirement(new RequirementConfig("Sap", 1, 0, false));
+            ag_token.AddRequirement(new RequirementConfig("Wisp", 2, 0, false));
+            ItemManager.Instance.AddRecipe(new CustomRecipe(ag_token));
+
+            Smelter refinery = PrefabManager.Cache.GetPrefab<Smelter>("eitrrefinery");
+            refinery.m_fuelItem = PrefabManager.Cache.GetPrefab<ItemDrop>("EnhancedSap_AGT");
+        }
+
+        private void PrizedHammer()
+        {
+            RecipeConfig ag_hammer = new RecipeConfig();
+            ag_hammer.CraftingStation = "piece_workbench";
+            ag_hammer.Item = "AG_Hammer";
+            ag_hammer.MinStationLevel = 1;
+            ag_hammer.AddRequirement(new RequirementConfig("Stone", 1, 1, false));
+            ag_hammer.AddRequirement(new RequirementConfig("Wood", 2, 2, false));
+            ag_hammer.AddRequirement(new RequirementConfig("st_silver", 1, 0, false));
+            ItemManager.Instance.AddRecipe(new CustomRecipe(ag_hammer));
+        }
+
+        private void Birds()
+        {
+            // Seagals and crows drop 1-2 items
+
+            DropOnDestroyed drop1 = PrefabManager.Cache.GetPrefab<DropOnDestroyed>("Seagal");
+            drop1.m_dropWhenDestroyed.m_dropMax = 2;
+            drop1.m_dropWhenDestroyed.m_dropMin = 1;
+
+            DropOnDestroyed drop2 = PrefabManager.Cache.GetPrefab<DropOnDestroyed>("Crow");
+            drop2.m_dropWhenDestroyed.m_dropMax = 2;
+            drop2.m_dropWhenDestroyed.m_dropMin = 1;
+        }
+
+        private void Greydwarfs()
+        {
+            // Adds Log to Greydwarf drops
+            // Lowers the chance of the fifth Shaman and Elite drop
+
+            GameObject log = PrefabManager.Cache.GetPrefab<GameObject>("RoundLog");
+
+            CharacterDrop gsham = PrefabManager.Cache.GetPrefab<CharacterDrop>("Greydwarf_Shaman");
+            CharacterDrop gbode = PrefabManager.Cache.GetPrefab<CharacterDrop>("Greydwarf");
+            CharacterDrop gelit = PrefabManager.Cache.GetPrefab<CharacterDrop>("Greydwarf_Elite");
+
+            CharacterDrop.Drop drop1 = gsham.m_drops[4];
+            drop1.m_chance = 0.2f;
+            drop1.m_levelMultiplier = false;
+            gsham.m_drops[4] = drop1;
+
+            CharacterDrop.Drop drop2 = new CharacterDrop.Drop();
+            drop2.m_chance = 0.2f;
+            drop2.m_levelMultiplier = true;
+            drop2.m_amountMin = 1;
+            drop2.m_amountMax = 1;
+            drop2.m_prefab = log;
+            gsham.m_drops.Add(drop2);
+            gbode.m_drops.Add(drop2);
+            gelit.m_drops.Add(drop2);
+
+            CharacterDrop.Drop drop4 = gelit.m_drops[4];
+            drop4.m_chance = (float)0.5 * 0.4f;
+            drop4.m_levelMultiplier = false;
+            gelit.m_drops[4] = drop4;
+        }
+
+        private void Mistlands()
+        {
+            // Adds Softtissue to Gjall drops
+
+            CharacterDrop gjoll = PrefabManager.Cache.GetPrefab<CharacterDrop>("Gjall");
+            GameObject ss = PrefabManager.Cache.GetPrefab<GameObject>("Softtissue");
+            
+            CharacterDrop.Drop ssdrop = new CharacterDrop.Drop();
+            ssdrop.m_prefab = ss;
+            ssdrop.m_amountMax = 6;
+            ssdrop.m_amountMin = 2;
+            ssdrop.m_chance = (float)1.0;
+            gjoll.m_drops.Add(ssdrop);
+        }
+
+        private void EditStonecutter()
+        {
+            // Switches the second Stonecutter resource to Bronze
+            // Adds an alternate Sharpening Stone recipe to the stonecutter
+            // Disables the default Sharpening Stone recipe
+            Piece stonecutter = PrefabManager.Cache.GetPrefab<Piece>("piece_stonecutter");
+            stonecutter.m_resources[1].m_resItem = PrefabManager.Cache.GetPrefab<ItemDrop>("Bronze");
+
+            var sharpen = PrefabManager.Cache.GetPrefab<Recipe>("Recipe_SharpeningStone");
+            sharpen.m_enabled = false;
+
+            RecipeConfig sharp = new RecipeConfig();
+            sharp.Name = "AlternateSharpeningStone";
+            sharp.CraftingStation = "piece_stonecutter";
+            sharp.Item = "SharpeningStone";
+            sharp.MinStationLevel = 1;
+            sharp.AddRequirement(new RequirementConfig("Stone", 5, 0, false));
+            sharp.AddRequirement(new RequirementConfig("IronNails", 2, 0, false));
+            ItemManager.Instance.AddRecipe(new CustomRecipe(sharp));
+
+        }
+
+        private void MistlandsSkipPrevention()
+        {
+            Piece ff = PrefabManager.Cache.GetPrefab<Piece>("blackforge");
+            Piece ms = PrefabManager.Cache.GetPrefab<Piece>("cauldron_ext5_mortarandpestle");
+            CraftingStation artisan = PrefabManager.Cache.GetPrefab<CraftingStation>("piece_artisanstation");
+
+            ff.m_craftingStation = artisan;
+            ms.m_craftingStation = artisan;
+        }
+
+        public static bool isModded = true;
+
+        [HarmonyPatch(typeof(EnvMan), "InitializeBiomeEnvSetup")]
+        private class Weather
+        {
+            static void Postfix(BiomeEnvSetup biome)
+            {
+                foreach (var env in biome.m_environments)
+                {
+                    if (env.m_environment.Contains("Rain"))
+                    {
+                        env.m_weight /= 2f;
+                    }
+                    if (env.m_environment.Contains("Storm") & biome.m_name != "Ocean")
+                    {
+                        env.m_weight /= 2f;
+                    }
+                    if (env.m_environment == "Misty")
+                    {
+                        env.m_weight /= 2f;
+                    }
+                }
+
+            }
+        }
+
+
+
+    }
+}
