@@ -96,7 +96,7 @@ public static class Game
 
     public static void Main()
     {
-        BepInPlugin plugin = Game.Start();
+        BepInPlugin plugin = Start();
         Console.WriteLine($"{plugin.Name} {plugin.Version}");
         foreach (string name in new[] { "Birch1", "Birch2", "Oak1" })
         {
@@ -105,7 +105,8 @@ public static class Game
         }
         foreach (string name in new[] { "Recipe_Bronze5", "Recipe_Bronze", "Recipe_MeatPlatter" })
         {
-            Print($"{name}: makes {Get<Recipe>(name).m_amount} from", Get<Recipe>(name).m_resources.Select(Resource));
+            Recipe recipe = Get<Recipe>(name);
+            Print($"{name}: makes {recipe.m_amount} from", recipe.m_resources.Select(Resource));
         }
         foreach (string name in new[] { "Seagal", "Crow" })
         {
@@ -127,7 +128,7 @@ public static class Game
         }
         Print("Added:", ItemManager.Instance.Items.Select(i => i.ItemPrefab.name).Append(ItemManager.Instance.StatusEffects[0].StatusEffect.name));
         Print("English:", LocalizationManager.Instance.GetLocalization().Translations["English"].Select(w => $"{w.Key} = {w.Value}"));
-        foreach (BiomeEnvSetup biome in Game.SetUpBiomes())
+        foreach (BiomeEnvSetup biome in SetUpBiomes())
         {
             Print($"{biome.m_name}:", biome.m_environments.Select(e => $"{e.m_environment} {e.m_weight}"));
         }
