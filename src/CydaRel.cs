@@ -104,9 +104,9 @@ namespace CydaRel
 			TreeBase treeBode2 = PrefabManager.Cache.GetPrefab<TreeBase>("Birch2");
             TreeBase treeOak = PrefabManager.Cache.GetPrefab<TreeBase>("Oak1");
 
-            treeBode.m_dropWhenDestroyed.m_dropChance = (float)0.65;
-            treeBode2.m_dropWhenDestroyed.m_dropChance = (float)0.65;
-            treeOak.m_dropWhenDestroyed.m_dropChance = (float)0.65;
+            treeBode.m_dropWhenDestroyed.m_dropChance = 0.65f;
+            treeBode2.m_dropWhenDestroyed.m_dropChance = 0.65f;
+            treeOak.m_dropWhenDestroyed.m_dropChance = 0.65f;
 
             DropTable.DropData drop = treeBode.m_dropWhenDestroyed.m_drops[2];
             drop.m_weight = 1.5f;
@@ -137,25 +137,25 @@ namespace CydaRel
             treeOak.m_dropWhenDestroyed.m_drops[2] = drop;
 
             DropTable.DropData drop4 = treeOak.m_dropWhenDestroyed.m_drops[0];
-            drop4.m_weight = (float)0.50;
+            drop4.m_weight = 0.5f;
             treeOak.m_dropWhenDestroyed.m_drops[0] = drop4;
 
             DropTable.DropData drop2 = treeBode.m_dropWhenDestroyed.m_drops[2];
-            drop2.m_weight = (float)0.30;
+            drop2.m_weight = 0.3f;
             drop2.m_stackMax = 1;
             drop2.m_stackMin = 1;
             drop2.m_item = PrefabManager.Cache.GetPrefab<GameObject>("QueenBee");
             treeBode.m_dropWhenDestroyed.m_drops.Add(drop2);
 
             drop2 = treeBode2.m_dropWhenDestroyed.m_drops[2];
-            drop2.m_weight = (float)0.30;
+            drop2.m_weight = 0.3f;
             drop2.m_stackMax = 1;
             drop2.m_stackMin = 1;
             drop2.m_item = PrefabManager.Cache.GetPrefab<GameObject>("QueenBee");
             treeBode2.m_dropWhenDestroyed.m_drops.Add(drop2);
 
             drop2 = treeOak.m_dropWhenDestroyed.m_drops[2];
-            drop2.m_weight = (float)0.30;
+            drop2.m_weight = 0.3f;
             drop2.m_stackMax = 1;
             drop2.m_stackMin = 1;
             drop2.m_item = PrefabManager.Cache.GetPrefab<GameObject>("QueenBee");
@@ -251,7 +251,7 @@ namespace CydaRel
             gelit.m_drops.Add(drop2);
 
             CharacterDrop.Drop drop4 = gelit.m_drops[4];
-            drop4.m_chance = (float)0.5 * 0.4f;
+            drop4.m_chance = 0.5f * 0.4f;
             drop4.m_levelMultiplier = false;
             gelit.m_drops[4] = drop4;
         }
@@ -267,7 +267,7 @@ namespace CydaRel
             ssdrop.m_prefab = ss;
             ssdrop.m_amountMax = 6;
             ssdrop.m_amountMin = 2;
-            ssdrop.m_chance = (float)1.0;
+            ssdrop.m_chance = 1f;
             gjoll.m_drops.Add(ssdrop);
         }
 
