@@ -100,66 +100,66 @@ namespace CydaRel
             // Changes Birch1 / 2 and Oak1 trees  to include
             // Higher drop rate when chopping (65%)
             // Queen bee as an extra drop (weight 0.3)
-            TreeBase treeBode = PrefabManager.Cache.GetPrefab<TreeBase>("Birch1");
-			TreeBase treeBode2 = PrefabManager.Cache.GetPrefab<TreeBase>("Birch2");
+            TreeBase treeBirch = PrefabManager.Cache.GetPrefab<TreeBase>("Birch1");
+            TreeBase treeBirch2 = PrefabManager.Cache.GetPrefab<TreeBase>("Birch2");
             TreeBase treeOak = PrefabManager.Cache.GetPrefab<TreeBase>("Oak1");
 
-            treeBode.m_dropWhenDestroyed.m_dropChance = 0.65f;
-            treeBode2.m_dropWhenDestroyed.m_dropChance = 0.65f;
+            treeBirch.m_dropWhenDestroyed.m_dropChance = 0.65f;
+            treeBirch2.m_dropWhenDestroyed.m_dropChance = 0.65f;
             treeOak.m_dropWhenDestroyed.m_dropChance = 0.65f;
 
-            DropTable.DropData drop = treeBode.m_dropWhenDestroyed.m_drops[2];
+            DropTable.DropData drop = treeBirch.m_dropWhenDestroyed.m_drops[2];
             drop.m_weight = 1.5f;
-            treeBode.m_dropWhenDestroyed.m_drops[2] = drop;
+            treeBirch.m_dropWhenDestroyed.m_drops[2] = drop;
 
-            drop = treeBode2.m_dropWhenDestroyed.m_drops[2];
+            drop = treeBirch2.m_dropWhenDestroyed.m_drops[2];
             drop.m_weight = 1.5f;
-            treeBode2.m_dropWhenDestroyed.m_drops[2] = drop;
+            treeBirch2.m_dropWhenDestroyed.m_drops[2] = drop;
 
             drop = treeOak.m_dropWhenDestroyed.m_drops[1];
             drop.m_weight = 1.5f;
             treeOak.m_dropWhenDestroyed.m_drops[1] = drop;
 
-            drop = treeBode.m_dropWhenDestroyed.m_drops[1];
+            drop = treeBirch.m_dropWhenDestroyed.m_drops[1];
             drop.m_weight = 1.5f;
             drop.m_stackMin = 2;
             drop.m_stackMax = 4;
-            treeBode.m_dropWhenDestroyed.m_drops[1] = drop;
-            drop = treeBode2.m_dropWhenDestroyed.m_drops[1];
+            treeBirch.m_dropWhenDestroyed.m_drops[1] = drop;
+            drop = treeBirch2.m_dropWhenDestroyed.m_drops[1];
             drop.m_weight = 1.5f;
             drop.m_stackMin = 2;
             drop.m_stackMax = 4;
-            treeBode2.m_dropWhenDestroyed.m_drops[1] = drop;
+            treeBirch2.m_dropWhenDestroyed.m_drops[1] = drop;
             drop = treeOak.m_dropWhenDestroyed.m_drops[2];
             drop.m_weight = 1.5f;
             drop.m_stackMin = 2;
             drop.m_stackMax = 4;
             treeOak.m_dropWhenDestroyed.m_drops[2] = drop;
 
-            DropTable.DropData drop4 = treeOak.m_dropWhenDestroyed.m_drops[0];
-            drop4.m_weight = 0.5f;
-            treeOak.m_dropWhenDestroyed.m_drops[0] = drop4;
+            DropTable.DropData oakDrop = treeOak.m_dropWhenDestroyed.m_drops[0];
+            oakDrop.m_weight = 0.5f;
+            treeOak.m_dropWhenDestroyed.m_drops[0] = oakDrop;
 
-            DropTable.DropData drop2 = treeBode.m_dropWhenDestroyed.m_drops[2];
-            drop2.m_weight = 0.3f;
-            drop2.m_stackMax = 1;
-            drop2.m_stackMin = 1;
-            drop2.m_item = PrefabManager.Cache.GetPrefab<GameObject>("QueenBee");
-            treeBode.m_dropWhenDestroyed.m_drops.Add(drop2);
+            DropTable.DropData queenBeeDrop = treeBirch.m_dropWhenDestroyed.m_drops[2];
+            queenBeeDrop.m_weight = 0.3f;
+            queenBeeDrop.m_stackMax = 1;
+            queenBeeDrop.m_stackMin = 1;
+            queenBeeDrop.m_item = PrefabManager.Cache.GetPrefab<GameObject>("QueenBee");
+            treeBirch.m_dropWhenDestroyed.m_drops.Add(queenBeeDrop);
 
-            drop2 = treeBode2.m_dropWhenDestroyed.m_drops[2];
-            drop2.m_weight = 0.3f;
-            drop2.m_stackMax = 1;
-            drop2.m_stackMin = 1;
-            drop2.m_item = PrefabManager.Cache.GetPrefab<GameObject>("QueenBee");
-            treeBode2.m_dropWhenDestroyed.m_drops.Add(drop2);
+            queenBeeDrop = treeBirch2.m_dropWhenDestroyed.m_drops[2];
+            queenBeeDrop.m_weight = 0.3f;
+            queenBeeDrop.m_stackMax = 1;
+            queenBeeDrop.m_stackMin = 1;
+            queenBeeDrop.m_item = PrefabManager.Cache.GetPrefab<GameObject>("QueenBee");
+            treeBirch2.m_dropWhenDestroyed.m_drops.Add(queenBeeDrop);
 
-            drop2 = treeOak.m_dropWhenDestroyed.m_drops[2];
-            drop2.m_weight = 0.3f;
-            drop2.m_stackMax = 1;
-            drop2.m_stackMin = 1;
-            drop2.m_item = PrefabManager.Cache.GetPrefab<GameObject>("QueenBee");
-            treeOak.m_dropWhenDestroyed.m_drops.Add(drop2);
+            queenBeeDrop = treeOak.m_dropWhenDestroyed.m_drops[2];
+            queenBeeDrop.m_weight = 0.3f;
+            queenBeeDrop.m_stackMax = 1;
+            queenBeeDrop.m_stackMin = 1;
+            queenBeeDrop.m_item = PrefabManager.Cache.GetPrefab<GameObject>("QueenBee");
+            treeOak.m_dropWhenDestroyed.m_drops.Add(queenBeeDrop);
         }
 
         private void Bronze()
@@ -215,13 +215,13 @@ namespace CydaRel
         {
             // Seagals and crows drop 1-2 items
 
-            DropOnDestroyed drop1 = PrefabManager.Cache.GetPrefab<DropOnDestroyed>("Seagal");
-            drop1.m_dropWhenDestroyed.m_dropMax = 2;
-            drop1.m_dropWhenDestroyed.m_dropMin = 1;
+            DropOnDestroyed seagal = PrefabManager.Cache.GetPrefab<DropOnDestroyed>("Seagal");
+            seagal.m_dropWhenDestroyed.m_dropMax = 2;
+            seagal.m_dropWhenDestroyed.m_dropMin = 1;
 
-            DropOnDestroyed drop2 = PrefabManager.Cache.GetPrefab<DropOnDestroyed>("Crow");
-            drop2.m_dropWhenDestroyed.m_dropMax = 2;
-            drop2.m_dropWhenDestroyed.m_dropMin = 1;
+            DropOnDestroyed crow = PrefabManager.Cache.GetPrefab<DropOnDestroyed>("Crow");
+            crow.m_dropWhenDestroyed.m_dropMax = 2;
+            crow.m_dropWhenDestroyed.m_dropMin = 1;
         }
 
         private void Greydwarfs()
@@ -232,43 +232,43 @@ namespace CydaRel
             GameObject log = PrefabManager.Cache.GetPrefab<GameObject>("RoundLog");
 
             CharacterDrop gsham = PrefabManager.Cache.GetPrefab<CharacterDrop>("Greydwarf_Shaman");
-            CharacterDrop gbode = PrefabManager.Cache.GetPrefab<CharacterDrop>("Greydwarf");
+            CharacterDrop greydwarf = PrefabManager.Cache.GetPrefab<CharacterDrop>("Greydwarf");
             CharacterDrop gelit = PrefabManager.Cache.GetPrefab<CharacterDrop>("Greydwarf_Elite");
 
-            CharacterDrop.Drop drop1 = gsham.m_drops[4];
-            drop1.m_chance = 0.2f;
-            drop1.m_levelMultiplier = false;
-            gsham.m_drops[4] = drop1;
+            CharacterDrop.Drop shamanDrop = gsham.m_drops[4];
+            shamanDrop.m_chance = 0.2f;
+            shamanDrop.m_levelMultiplier = false;
+            gsham.m_drops[4] = shamanDrop;
 
-            CharacterDrop.Drop drop2 = new CharacterDrop.Drop();
-            drop2.m_chance = 0.2f;
-            drop2.m_levelMultiplier = true;
-            drop2.m_amountMin = 1;
-            drop2.m_amountMax = 1;
-            drop2.m_prefab = log;
-            gsham.m_drops.Add(drop2);
-            gbode.m_drops.Add(drop2);
-            gelit.m_drops.Add(drop2);
+            CharacterDrop.Drop logDrop = new CharacterDrop.Drop();
+            logDrop.m_chance = 0.2f;
+            logDrop.m_levelMultiplier = true;
+            logDrop.m_amountMin = 1;
+            logDrop.m_amountMax = 1;
+            logDrop.m_prefab = log;
+            gsham.m_drops.Add(logDrop);
+            greydwarf.m_drops.Add(logDrop);
+            gelit.m_drops.Add(logDrop);
 
-            CharacterDrop.Drop drop4 = gelit.m_drops[4];
-            drop4.m_chance = 0.5f * 0.4f;
-            drop4.m_levelMultiplier = false;
-            gelit.m_drops[4] = drop4;
+            CharacterDrop.Drop eliteDrop = gelit.m_drops[4];
+            eliteDrop.m_chance = 0.5f * 0.4f;
+            eliteDrop.m_levelMultiplier = false;
+            gelit.m_drops[4] = eliteDrop;
         }
 
         private void Mistlands()
         {
             // Adds Softtissue to Gjall drops
 
-            CharacterDrop gjoll = PrefabManager.Cache.GetPrefab<CharacterDrop>("Gjall");
-            GameObject ss = PrefabManager.Cache.GetPrefab<GameObject>("Softtissue");
+            CharacterDrop gjall = PrefabManager.Cache.GetPrefab<CharacterDrop>("Gjall");
+            GameObject softTissue = PrefabManager.Cache.GetPrefab<GameObject>("Softtissue");
             
-            CharacterDrop.Drop ssdrop = new CharacterDrop.Drop();
-            ssdrop.m_prefab = ss;
-            ssdrop.m_amountMax = 6;
-            ssdrop.m_amountMin = 2;
-            ssdrop.m_chance = 1f;
-            gjoll.m_drops.Add(ssdrop);
+            CharacterDrop.Drop softTissueDrop = new CharacterDrop.Drop();
+            softTissueDrop.m_prefab = softTissue;
+            softTissueDrop.m_amountMax = 6;
+            softTissueDrop.m_amountMin = 2;
+            softTissueDrop.m_chance = 1f;
+            gjall.m_drops.Add(softTissueDrop);
         }
 
         private void EditStonecutter()
@@ -295,12 +295,12 @@ namespace CydaRel
 
         private void MistlandsSkipPrevention()
         {
-            Piece ff = PrefabManager.Cache.GetPrefab<Piece>("blackforge");
-            Piece ms = PrefabManager.Cache.GetPrefab<Piece>("cauldron_ext5_mortarandpestle");
+            Piece blackforge = PrefabManager.Cache.GetPrefab<Piece>("blackforge");
+            Piece mortar = PrefabManager.Cache.GetPrefab<Piece>("cauldron_ext5_mortarandpestle");
             CraftingStation artisan = PrefabManager.Cache.GetPrefab<CraftingStation>("piece_artisanstation");
 
-            ff.m_craftingStation = artisan;
-            ms.m_craftingStation = artisan;
+            blackforge.m_craftingStation = artisan;
+            mortar.m_craftingStation = artisan;
         }
 
         public static bool isModded = true;
