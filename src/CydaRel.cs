@@ -316,7 +316,7 @@ namespace CydaRel
                     {
                         env.m_weight /= 2f;
                     }
-                    if (env.m_environment.Contains("Storm") & biome.m_name != "Ocean")
+                    if (env.m_environment.Contains("Storm") && biome.m_name != "Ocean")
                     {
                         env.m_weight /= 2f;
                     }
